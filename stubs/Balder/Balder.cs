@@ -161,7 +161,7 @@ namespace Balder.Objects
 
 namespace Balder.Materials
 {
-    public enum MaterialShade { None, Flat, Gouraud }
+    public enum MaterialShade { None, Gouraud }
 
     public class Material
     {
@@ -183,7 +183,7 @@ namespace Balder.Imaging
 
 namespace Balder.Rendering
 {
-    public enum DetailLevel { Full, High, Low, BoundingBox }
+    public enum DetailLevel { Full, High }
 }
 
 namespace Balder.Particles
@@ -268,11 +268,6 @@ namespace Balder.Objects.Geometries
         public int FaceCount
         {
             get { return System.Math.Max(0, this.LengthSegments - 1) * System.Math.Max(0, this.HeightSegments - 1) * 2; }
-        }
-
-        internal float[,] Heights
-        {
-            get { return this._heights; }
         }
 
         public IGeometryDetailLevel GetDetailLevel(DetailLevel level)

@@ -150,7 +150,7 @@ namespace System.Windows.Controls
         public TextWrapping TextWrapping { get; set; }
     }
 
-    public enum MediaElementState { Closed, Opening, Buffering, Playing, Paused, Stopped }
+    public enum MediaElementState { Closed, Stopped, Playing }
 
     /// <summary>
     /// Loads its source; no sound is played here, only the state is kept.

@@ -3,27 +3,19 @@ namespace System.Windows.Input
 {
     public delegate void MouseEventHandler(object sender, MouseEventArgs e);
 
-    public enum Key { None, Left, Up, Right, Down }
+    public enum Key { None, Left, Right }
 
     public sealed class Cursor
     {
-        private readonly string _name;
-
-        internal Cursor(string name)
+        internal Cursor()
         {
-            this._name = name;
-        }
-
-        public override string ToString()
-        {
-            return this._name;
         }
     }
 
     public static class Cursors
     {
-        public static readonly Cursor Arrow = new Cursor("Arrow");
-        public static readonly Cursor None = new Cursor("None");
+        public static readonly Cursor Arrow = new Cursor();
+        public static readonly Cursor None = new Cursor();
     }
 
     /// <summary>

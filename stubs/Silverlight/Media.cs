@@ -205,7 +205,7 @@ namespace System.Windows.Media.Effects
         {
             var value = this.GetValue(dp);
             if (dp.Metadata.PropertyChangedCallback != null)
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, value, value));
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(value));
         }
     }
 }

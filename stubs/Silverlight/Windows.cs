@@ -49,15 +49,11 @@ namespace System.Windows
 
     public class DependencyPropertyChangedEventArgs
     {
-        internal DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
+        internal DependencyPropertyChangedEventArgs(object newValue)
         {
-            this.Property = property;
-            this.OldValue = oldValue;
             this.NewValue = newValue;
         }
 
-        public DependencyProperty Property { get; private set; }
-        public object OldValue { get; private set; }
         public object NewValue { get; private set; }
     }
 
@@ -107,7 +103,7 @@ namespace System.Windows
             var old = this.GetValue(dp);
             this._values[dp] = value;
             if (!Equals(old, value) && dp.Metadata.PropertyChangedCallback != null)
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(value));
         }
     }
 
@@ -235,13 +231,11 @@ namespace System.Windows
         {
             Current = this;
             this.Host = new SilverlightHost();
-            this.Resources = new ResourceDictionary();
         }
 
         public static Application Current { get; private set; }
 
         public SilverlightHost Host { get; private set; }
-        public ResourceDictionary Resources { get; set; }
 
         public UIElement RootVisual
         {
@@ -267,12 +261,6 @@ namespace System.Windows
         {
             if (this.Startup != null)
                 this.Startup(this, new StartupEventArgs());
-        }
-
-        internal void RaiseExit()
-        {
-            if (this.Exit != null)
-                this.Exit(this, EventArgs.Empty);
         }
 
         internal void RaiseUnhandledException(ApplicationUnhandledExceptionEventArgs e)
