@@ -71,8 +71,7 @@ namespace System.Windows.Markup
             if (ns.StartsWith("clr-namespace:"))
             {
                 var parts = ns.Substring(14).Split(';');
-                var assembly = parts.Length > 1 ? Assembly.Load(parts[1].Substring(parts[1].IndexOf('=') + 1)) : Assembly.GetEntryAssembly();
-                type = assembly.GetType(parts[0] + "." + name.LocalName);
+                type = Assembly.Load(parts[1].Substring(parts[1].IndexOf('=') + 1)).GetType(parts[0] + "." + name.LocalName);
             }
             else
             {
