@@ -1,6 +1,7 @@
 // Stand-in for Silverlight's System.Windows: dependency properties, elements and the application.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
@@ -179,28 +180,24 @@ namespace System.Windows
         /// </summary>
         public double ActualWidth
         {
-            get { return this.Measure(e => e.Width, s => s.PixelWidth, e => e.ActualWidth); }
+            get { return this.Measure(true); }
         }
 
         public double ActualHeight
         {
-            get { return this.Measure(e => e.Height, s => s.PixelHeight, e => e.ActualHeight); }
+            get { return this.Measure(false); }
         }
 
-        private double Measure(Func<FrameworkElement, double> set, Func<Media.Imaging.BitmapSource, int> pixels, Func<FrameworkElement, double> actual)
+        private double Measure(bool width)
         {
-            if (!double.IsNaN(set(this)))
-                return set(this);
+            var set = width ? this.Width : this.Height;
+            if (!double.IsNaN(set))
+                return set;
             var image = this as Controls.Image;
-            if (image != null && image.Source is Media.Imaging.BitmapSource)
-                return pixels((Media.Imaging.BitmapSource)image.Source);
-            var size = 0d;
-            foreach (var child in this.VisualChildren)
-            {
-                if (child is FrameworkElement)
-                    size = Math.Max(size, actual((FrameworkElement)child));
-            }
-            return size;
+            var source = image != null ? image.Source as Media.Imaging.BitmapSource : null;
+            if (source != null)
+                return width ? source.PixelWidth : source.PixelHeight;
+            return this.VisualChildren.OfType<FrameworkElement>().Select(c => c.Measure(width)).DefaultIfEmpty().Max();
         }
 
         public object FindName(string name)
