@@ -82,7 +82,9 @@ namespace OilSpill.Tests
             Assert.Equal(-0.85, game.Scene.RenderableNodes.OfType<Cylinder>().Single().Rotation.Y);
 
             Play(gears, 33, 11000);
-            AssertAt(new Coordinate(-25, -35, 0), new Coordinate(((Camera)gears.FindName("camera")).Position.X, ((Camera)gears.FindName("camera")).Position.Y, 0));
+            var camera = (Camera)gears.FindName("camera");
+            Assert.Equal(-25, camera.Position.X, 6);
+            Assert.Equal(-35, camera.Position.Y, 6);
             Play(gears, 11033, 22033);
             Assert.Equal(-129, box.Position.X);
             Play(gears, 22066, 33066);
