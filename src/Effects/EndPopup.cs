@@ -42,9 +42,9 @@ namespace OilSpill.Effects
         {
             if (t == 0) return b;
             if ((t = t / d) == 1) return (b + c);
-            if (p != 0) p = d * 0.3;
+            if (p == 0) p = d * 0.3;
             double s;
-            if (a != 0 || a < Math.Abs(c))
+            if (a == 0 || a < Math.Abs(c))
             {
                 a = c;
                 s = p / 4;

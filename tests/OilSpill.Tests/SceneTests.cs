@@ -206,7 +206,8 @@ namespace OilSpill.Tests
             }
             Assert.Equal(1, scale.ScaleX);
             Assert.Equal(1, scale.ScaleY);
-            Assert.True(most > 1.2);
+            Assert.True(most > 3);
+            Assert.Equal(1 + 0.5 / 32, end.easeOut(100, 0, 1, 200), 9);
             Assert.Equal(Colors.Black, ((SolidColorBrush)canvas.Background).Color);
         }
 
