@@ -28,6 +28,7 @@ namespace OilSpill.Transitions
             _length = length;
             _startTime = startTime;
             _endEffect = endEffect;
+            _hasBeenNotified = false;
             // Only the outgoing effect is shown during the first half; a null start effect gives a
             // fade from an empty canvas.
             _drawingCanvas.Children.Clear();

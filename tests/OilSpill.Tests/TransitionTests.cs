@@ -42,6 +42,10 @@ namespace OilSpill.Tests
 
             transition.Tick(1, 2500);
             Assert.Equal(1, completed);
+
+            transition.DoTransition(end, start, 1500, 3000);
+            transition.Tick(1, 3800);
+            Assert.Equal(2, switched);
         }
 
         [Theory]
