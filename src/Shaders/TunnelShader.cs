@@ -14,20 +14,12 @@ namespace OilSpill.Shaders
             ShaderEffect.RegisterPixelShaderSamplerProperty("Input", typeof(TunnelShader), 0);
         
         
-        /// <summary>
-        /// Imgsize and Brightness both target register 0, so whichever is set last overwrites the
-        /// other in that register.
-        /// </summary>
         public static DependencyProperty ImgsizeProperty = DependencyProperty.Register("Imgsize",
             typeof(Point), typeof(TunnelShader),
             new PropertyMetadata(new Point(), ShaderEffect.PixelShaderConstantCallback(0)));
         
-        /// <summary>
-        /// Registered as "brightness" in lower case while the property is Brightness; the
-        /// registered name is what bindings and styles resolve.
-        /// </summary>
-        public static DependencyProperty BrightnessProperty = DependencyProperty.Register("brightness", typeof(double), typeof(TunnelShader),
-            new PropertyMetadata(0.0, ShaderEffect.PixelShaderConstantCallback(0)));
+        public static DependencyProperty BrightnessProperty = DependencyProperty.Register("Brightness", typeof(double), typeof(TunnelShader),
+            new PropertyMetadata(0.0, ShaderEffect.PixelShaderConstantCallback(3)));
 
 
         public static DependencyProperty CenterProperty = DependencyProperty.Register("Center",

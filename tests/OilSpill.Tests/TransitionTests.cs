@@ -54,7 +54,7 @@ namespace OilSpill.Tests
         [InlineData(typeof(ContrastAdjustEffect), "Brightness", 0)]
         [InlineData(typeof(SwimmerEffect), "Pos", 1)]
         [InlineData(typeof(ThresholdEffect), "SampleI", 0)]
-        [InlineData(typeof(TunnelShader), "Brightness", 0)]
+        [InlineData(typeof(TunnelShader), "Brightness", 3)]
         public void ShaderLoadsItsBytecodeAndHandsPropertyToItsRegister(Type type, string property, int register)
         {
             var shader = (ShaderEffect)Activator.CreateInstance(type);
