@@ -220,7 +220,7 @@ namespace OilSpill.Effects
             {
                 int x=(Math.Abs(rnd.Next(HeightMap.LengthSegments - 14) + 1));
                 int z = (Math.Abs(rnd.Next(HeightMap.HeightSegments - 14) + 1));
-                _waveMap[frame, 10, 20] = _differential;
+                _waveMap[frame, x, z] = _differential;
             }
 
             // Flips which buffer counts as current; the height callback reads from the current

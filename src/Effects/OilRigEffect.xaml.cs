@@ -254,9 +254,7 @@ namespace OilSpill.Effects
             {
                 var x = Math.Abs(rnd.Next(HeightMap.LengthSegments - 14) + 1);
                 var y = Math.Abs(rnd.Next(HeightMap.HeightSegments - 14) + 1);
-                // The drop always goes at cell (10,20); x and y are drawn but not used, though the
-                // draws still advance rnd.
-                _waveMap[step, 10,20] = _differential;
+                _waveMap[step, x, y] = _differential;
             }
             // XOR with 1 alternates between frames 0 and 1.
             _frameNumber = _frameNumber ^ 1;
