@@ -197,43 +197,43 @@ namespace OilSpill.DemoEngine
         private void BuildEffects()
         {
             // Keys 1 to 9 are fixed slots that GetEffect and StartDemo refer to by number.
-            IEffect testeffectone = new TestEffectOne();
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(1,testeffectone);
+            IEffect effect = new TestEffectOne();
+            effect.Init(this._height, this._width);
+            this._effects.Add(1,effect);
 
             // A holder only names its scene. FindBalderEffect builds the real scene when it is
             // needed.
-            testeffectone = new BalderEffectHolder {BalderEffect = "GearEffect"};
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(2, testeffectone);
+            effect = new BalderEffectHolder {BalderEffect = "GearEffect"};
+            effect.Init(this._height, this._width);
+            this._effects.Add(2, effect);
 
             var testeffecttwo = new TestEffectTwo();
             testeffecttwo.Init(this._height, this._width);
             this._effects.Add(3, testeffecttwo);
 
-            testeffectone = new BalderEffectHolder { BalderEffect = "OilRig" };
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(4, testeffectone);
+            effect = new BalderEffectHolder { BalderEffect = "OilRig" };
+            effect.Init(this._height, this._width);
+            this._effects.Add(4, effect);
 
-            testeffectone = new BalderEffectHolder { BalderEffect = "SkyBox" };
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(5, testeffectone);
+            effect = new BalderEffectHolder { BalderEffect = "SkyBox" };
+            effect.Init(this._height, this._width);
+            this._effects.Add(5, effect);
 
-            testeffectone = new BalderEffectHolder { BalderEffect = "WaterTunnel" };
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(6, testeffectone);
+            effect = new BalderEffectHolder { BalderEffect = "WaterTunnel" };
+            effect.Init(this._height, this._width);
+            this._effects.Add(6, effect);
 
-            testeffectone = new BalderEffectHolder { BalderEffect = "OilSign" };
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(7, testeffectone);
+            effect = new BalderEffectHolder { BalderEffect = "OilSign" };
+            effect.Init(this._height, this._width);
+            this._effects.Add(7, effect);
 
-            testeffectone = new OilLeak();
-            testeffectone.Init(this._height, this._width);
-            this._effects.Add(8, testeffectone);
+            effect = new OilLeak();
+            effect.Init(this._height, this._width);
+            this._effects.Add(8, effect);
 
-            testeffectone = new EndPopup();
-            testeffectone.Init(this._height,this._width);
-            this._effects.Add(9, testeffectone);
+            effect = new EndPopup();
+            effect.Init(this._height,this._width);
+            this._effects.Add(9, effect);
 
         }
 
@@ -249,41 +249,35 @@ namespace OilSpill.DemoEngine
 
                 if (holder.BalderEffect == "SkyBox")
                 {
-                    IEffect juh = new TestSkyBoxEffect();
-                    juh.Init(this._height,this._width);
-                    e = juh;
+                    e = new TestSkyBoxEffect();
+                    e.Init(this._height,this._width);
                 }
                 if (holder.BalderEffect == "GearEffect")
                 {
-                    IEffect juh = new GearEffect();
-                    juh.Init(this._height,this._width);
-                    e = juh;
+                    e = new GearEffect();
+                    e.Init(this._height,this._width);
                 }
                 if (holder.BalderEffect == "OilRig")
                 {
-                    IEffect juh = new OilRigEffect();
-                    juh.Init(this._height,this._width);
-                    e = juh;
+                    e = new OilRigEffect();
+                    e.Init(this._height,this._width);
                 }
 
                 if (holder.BalderEffect == "WaterTunnel")
                 {
-                    IEffect juh = new TestWaterTunnel();
-                    juh.Init(this._height, this._width);
-                    e = juh;
+                    e = new TestWaterTunnel();
+                    e.Init(this._height, this._width);
                 }
 
                 if (holder.BalderEffect == "OilSign")
                 {
-                    IEffect juh = new StartEffect();
-                    juh.Init(this._height, this._width);
-                    e = juh;
+                    e = new StartEffect();
+                    e.Init(this._height, this._width);
                 }
                 if (holder.BalderEffect == "OilRigArmageddon")
                 {
-                    IEffect juh = new OilRigArmageddonEffect();
-                    juh.Init(this._height, this._width);
-                    e = juh;
+                    e = new OilRigArmageddonEffect();
+                    e.Init(this._height, this._width);
                 }
             }
             return e;
