@@ -130,7 +130,6 @@ namespace OilSpill.Effects
                 p.box = new Box();
                 p.box.Color = new Balder.Color(125, 125, 125, 255);
                 var mat = new Material();
-                var bi = new Balder.Imaging.Image();
                 mat.Diffuse = new Balder.Color(125, 125, 125, 135);
                 mat.Shade = MaterialShade.Gouraud;
                 p.box.Material = mat;

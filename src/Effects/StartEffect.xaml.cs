@@ -90,9 +90,6 @@ namespace OilSpill.Effects
             }
 
             this._sin += 0.005;
-            var offsetX = Math.Sin(this._sin);
-            var offsetY = Math.Sin(this._sin);
-            var offsetZ = Math.Cos(this._sin);
 
             // Scaled by delta so the sign turns at the same speed when ticks arrive late.
             this.oilSign.Rotation.Y += 1.5  * delta;

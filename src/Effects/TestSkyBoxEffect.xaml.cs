@@ -46,9 +46,6 @@ namespace OilSpill.Effects
             var moveY = Math.Cos(_sin)*30;
             var moveX = Math.Sin(_sin)*30;
             var moveZ = Math.Sin(_sin*2)*30;
-            var moveY2 = Math.Cos(_sin2);
-            var moveX2 = Math.Sin(_sin2);
-            var moveZ2 = Math.Sin(_sin2 * 2);
 
             RedLight.Position.Y = -moveZ;
             RedLight.Position.Z = -moveX * 3;
