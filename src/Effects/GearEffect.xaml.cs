@@ -14,10 +14,6 @@ namespace OilSpill.Effects
 	public partial class GearEffect : UserControl, IEffect
 	{
         #region consts
-        /// <summary>
-        /// Fixed camera waypoints flown in order; point 3 is the last, after which the camera stops
-        /// moving.
-        /// </summary>
         private const double LENGTH = 8.0;
 
         /// <summary>
@@ -36,6 +32,10 @@ namespace OilSpill.Effects
         private double[] _movementDelta;
         private double[] _targetDelta;
         private double _usedTime;
+        /// <summary>
+        /// Fixed camera waypoints flown in order; point 3 is the last, after which the camera stops
+        /// moving.
+        /// </summary>
         private Dictionary<int, Coordinate> _traversePoints;
         private Dictionary<int, Coordinate> _targetPoints;
         private int _currentTraversePoint;
@@ -85,13 +85,13 @@ namespace OilSpill.Effects
             this.GearGame.Height = height / 2;
             this.GearGame.Width = width / 2;
 
-            var xx = new CompositeTransform();
-            xx.ScaleX = 2.0;
-            xx.ScaleY = 2.0;
-            xx.TranslateX = -width / 4;
-            xx.TranslateY = -height / 4;
+            var transform = new CompositeTransform();
+            transform.ScaleX = 2.0;
+            transform.ScaleY = 2.0;
+            transform.TranslateX = -width / 4;
+            transform.TranslateY = -height / 4;
 
-            this.GearGame.RenderTransform = xx;
+            this.GearGame.RenderTransform = transform;
             
             
             var d = new DarkenEffect();
@@ -134,7 +134,7 @@ namespace OilSpill.Effects
                 mat.Shade = MaterialShade.Gouraud;
                 p.box.Material = mat;
                 p.box.Dimension = new Coordinate(0.2, 0.2, 0.2);
-                p.box.Position = new Coordinate(-129.0, -70 + Math.Sin(p.dir) * 5, -2.5 + Math.Cos(p.dir) * 5);
+                p.box.Position = new Coordinate(xb, yb + Math.Sin(p.dir) * 5, -2.5 + Math.Cos(p.dir) * 5);
                 GearGame.Scene.AddNode(p.box);
                 boxes.Enqueue(p);
             }
