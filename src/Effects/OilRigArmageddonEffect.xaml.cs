@@ -32,15 +32,14 @@ namespace OilSpill.Effects
             // previous frame, each twice the heightmap's segment counts.
             _waveMap = new float[2, HeightMap.LengthSegments * 2, HeightMap.HeightSegments * 2];
             _rotation = crane1.Rotation.Y;
-            var darkshader = new DarkenEffect();
-            darkshader.Center = new Point(0.5, 0.5);
-            darkshader.CornerAlpha = 1.0;
-            darkshader.Radius = 0;
-            _darkenShader = darkshader;
+            _darkenShader = new DarkenEffect();
+            _darkenShader.Center = new Point(0.5, 0.5);
+            _darkenShader.CornerAlpha = 1.0;
+            _darkenShader.Radius = 0;
 
             // The same shader instance is later put on oilRigGame in Init, so fades driven through
             // _darkenShader act on it.
-            Effect = darkshader;
+            Effect = _darkenShader;
         }
 
         public void Init(int height, int width)

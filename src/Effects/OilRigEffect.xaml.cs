@@ -246,7 +246,7 @@ namespace OilSpill.Effects
         private void UpdateWater(double delta)
         {
             int step = _frameNumber;
-            IGeometryDetailLevel lowRes;
+            IGeometryDetailLevel detailLevel;
 
             // Fires on ticks whose elapsed time lands in the first 33 ms of each 800 ms window,
             // roughly once per window at about 30 fps.
@@ -259,13 +259,13 @@ namespace OilSpill.Effects
             // XOR with 1 alternates between frames 0 and 1.
             _frameNumber = _frameNumber ^ 1;
 
-            lowRes = HeightMap.GeometryContext.GetDetailLevel(Balder.Rendering.DetailLevel.High);
+            detailLevel = HeightMap.GeometryContext.GetDetailLevel(Balder.Rendering.DetailLevel.High);
             // Normals are recomputed only when geometry exists, since the heightmap may not have
             // been built yet.
-            if (lowRes.FaceCount > 0 && lowRes.VertexCount > 0)
+            if (detailLevel.FaceCount > 0 && detailLevel.VertexCount > 0)
             {
-                GeometryHelper.CalculateFaceNormals(lowRes);
-                GeometryHelper.CalculateVertexNormals(lowRes);
+                GeometryHelper.CalculateFaceNormals(detailLevel);
+                GeometryHelper.CalculateVertexNormals(detailLevel);
             }
         }
 
