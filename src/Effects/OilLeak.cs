@@ -26,7 +26,7 @@ namespace OilSpill.Effects
         private Image bg;
         private Canvas ballCanvas;
         private List<Image> writeBalls = new List<Image>(100);
-        private ContrastAdjustEffect me;
+        private ContrastAdjustEffect contrast;
         private bool heightReached;
         private double initposY;
         private double tweenCount = 20;
@@ -162,20 +162,20 @@ namespace OilSpill.Effects
             ae.Replace = Color.FromArgb(255, 0, 0, 0);
                 canvas2.Effect = ae;
 
-            me = new ContrastAdjustEffect();
-            me.Contrast = 1;
-            me.Brightness = -.1;
+            contrast = new ContrastAdjustEffect();
+            contrast.Contrast = 1;
+            contrast.Brightness = -.1;
 
             bmd = new WriteableBitmap(width, height);
-            Image imaa = new Image();
-            imaa.Source = bmd;
+            Image frameImage = new Image();
+            frameImage.Source = bmd;
 
             // Bubbles is initialised with the same size and its canvas is drawn on top of the oil
             // layer.
             bubbles.Init(_height, _width);
 
             drCanvas.Children.Add(bubbles.GetEffectCanvas());
-            DrawingCanvas.Children.Add(imaa);
+            DrawingCanvas.Children.Add(frameImage);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace OilSpill.Effects
                 (newGreet.Effect as SwimmerEffect).Whiteout = System.Math.Min(1, System.Math.Max(0, (_width - 360 - (newGreet.RenderTransform as CompositeTransform).TranslateX) / newGreet.ActualWidth));
             }
             // tweenCount counts delta units, not frames.
-            tweenCount += 1 * delta;
+            tweenCount += delta;
             // Clear before Render, otherwise the previous frame stays under the new one.
             bmd.Clear(Colors.Transparent);
             bmd.Render(drCanvas, null);
@@ -305,7 +305,7 @@ namespace OilSpill.Effects
         /// <summary>
         /// State of one bubble; the transform is kept so Tick can move it without a cast.
         /// </summary>
-        private class Raindrop
+        private class Bubble
         {
             public double angle;
             public double speed;
@@ -313,7 +313,7 @@ namespace OilSpill.Effects
             public Image img;
         }
 
-        private List<Raindrop> drops = new List<Raindrop>();
+        private List<Bubble> bubbles = new List<Bubble>();
         private int amount = 200;
         private Random rnd = new Random(123);
 
@@ -326,11 +326,11 @@ namespace OilSpill.Effects
                 var image = new BitmapImage(new Uri("/OilSpill;Component/Assets/Bubble.png", UriKind.Relative));
                 Image ball = new Image();
                 ball.Source = image;
-                Raindrop rd = new Raindrop();
-                rd.img = ball;
+                Bubble bubble = new Bubble();
+                bubble.img = ball;
                 // Start angle is in [0, 3.14), but Tick treats angle as degrees.
-                rd.angle = rnd.NextDouble() * 3.14;
-                rd.speed = rnd.NextDouble() * 3 + 0.2;
+                bubble.angle = rnd.NextDouble() * 3.14;
+                bubble.speed = rnd.NextDouble() * 3 + 0.2;
 
                 CompositeTransform trans = new CompositeTransform();
 
@@ -339,16 +339,16 @@ namespace OilSpill.Effects
                 trans.TranslateX = (i % 20) * 1280 / 20 + (rnd.NextDouble() - rnd.NextDouble()) * 60;
                 trans.TranslateY = Math.Floor(i / (double)20) * 720 / 10 + (rnd.NextDouble() - rnd.NextDouble()) * 60;
                 // Scale is tied to speed, so faster bubbles look bigger.
-                trans.ScaleX = trans.ScaleY = rd.speed / 7;
-                trans.Rotation = -rd.angle;
+                trans.ScaleX = trans.ScaleY = bubble.speed / 7;
+                trans.Rotation = -bubble.angle;
 
-                rd.ct = trans;
+                bubble.ct = trans;
                 
                 ball.RenderTransform = trans;
 
                 DrawingCanvas.Children.Add(ball);
 
-                drops.Add(rd);
+                bubbles.Add(bubble);
             }
            
         }
@@ -360,28 +360,28 @@ namespace OilSpill.Effects
         {
             for (int i = 0; i < amount; i++)
             {
-                var curDrop = drops[i];
+                var bubble = bubbles[i];
                 // Turns the sway phase faster for bigger bubbles.
-                curDrop.angle += curDrop.ct.ScaleX / 4 ;
+                bubble.angle += bubble.ct.ScaleX / 4 ;
                 
-                curDrop.ct.TranslateX += Math.Sin(curDrop.angle * Math.PI / 180) * curDrop.speed * 1;
-                curDrop.ct.TranslateY -= curDrop.speed * 1;
+                bubble.ct.TranslateX += Math.Sin(bubble.angle * Math.PI / 180) * bubble.speed;
+                bubble.ct.TranslateY -= bubble.speed;
 
 
 
                 // 10-pixel margins let a bubble leave fully before it wraps to the opposite side.
-                if (curDrop.ct.TranslateX > _width + 10)
+                if (bubble.ct.TranslateX > _width + 10)
                 {
-                    curDrop.ct.TranslateX = -10;
+                    bubble.ct.TranslateX = -10;
                 }
-                else if (curDrop.ct.TranslateX < -10)
+                else if (bubble.ct.TranslateX < -10)
                 {
-                    curDrop.ct.TranslateX = _width + 10;
+                    bubble.ct.TranslateX = _width + 10;
                 }
 
-                if (curDrop.ct.TranslateY < -10)
+                if (bubble.ct.TranslateY < -10)
                 {
-                    curDrop.ct.TranslateY = _height + 10;
+                    bubble.ct.TranslateY = _height + 10;
                 }
             }
         }
