@@ -26,24 +26,24 @@ namespace OilSpill.Effects
 
                 Image img = new Image();
                 img.Source = bmp;
-                Raindrop temp = new Raindrop();
-                temp.img = img;
+                Raindrop drop = new Raindrop();
+                drop.img = img;
 
-                temp.angle = 3;
+                drop.angle = 3;
                 // Speeds range from 11 to 28 pixels per tick; the scale speed/32 gives 0.34 to
                 // 0.875, so faster drops look bigger.
-                temp.speed = rnd.NextDouble()*17+11;
+                drop.speed = rnd.NextDouble()*17+11;
                CompositeTransform ct = new CompositeTransform();
                // A grid of 30 columns across 1280 pixels, each row 36 pixels apart, jittered by up
                // to ±10 pixels in each axis.
                ct.TranslateX = (i%30)*1280/30+(rnd.NextDouble()-rnd.NextDouble())*10;
                ct.TranslateY = Math.Floor((double) i/30)*720/20+(rnd.NextDouble()-rnd.NextDouble())*10;
-                ct.ScaleX = ct.ScaleY = temp.speed/32;
-               ct.Rotation = -temp.angle;
-               temp.ct = ct;
+                ct.ScaleX = ct.ScaleY = drop.speed/32;
+               ct.Rotation = -drop.angle;
+               drop.ct = ct;
                img.RenderTransform = ct;
                DrawingCanvas.Children.Add(img);
-               drops.Add(temp);
+               drops.Add(drop);
             }
             // One tick at once moves the drops off their exact grid positions before the first
             // frame.
