@@ -36,24 +36,24 @@ namespace OilSpill
         {
             CompositeTransform c = new CompositeTransform();
 
-            var divide = (Application.Current.Host.Content.ActualWidth / 1280d);
+            var scale = (Application.Current.Host.Content.ActualWidth / 1280d);
 
             // Taking the smaller ratio keeps the aspect. Example: 1920x1200 gives 1.5 and 1.667,
             // so 1.5 is used.
-            if (divide > (Application.Current.Host.Content.ActualHeight / 720d))
-                divide = (Application.Current.Host.Content.ActualHeight / 720d);
+            if (scale > (Application.Current.Host.Content.ActualHeight / 720d))
+                scale = (Application.Current.Host.Content.ActualHeight / 720d);
 
             this.Cursor = Application.Current.Host.Content.IsFullScreen ? System.Windows.Input.Cursors.None : System.Windows.Input.Cursors.Arrow;
 
-            c.ScaleX = c.ScaleY = divide;
+            c.ScaleX = c.ScaleY = scale;
 
             // These terms cancel the canvas's own size difference from the host before centring
             // the scaled canvas in the leftover space.
             c.TranslateX = (1280d - Application.Current.Host.Content.ActualWidth) / 2;
             c.TranslateY = (720d - Application.Current.Host.Content.ActualHeight) / 2;
 
-            c.TranslateX += (Application.Current.Host.Content.ActualWidth - (this.mainCanvas.ActualWidth * divide)) / 2;
-            c.TranslateY += (Application.Current.Host.Content.ActualHeight - (this.mainCanvas.ActualHeight * divide)) / 2;
+            c.TranslateX += (Application.Current.Host.Content.ActualWidth - (this.mainCanvas.ActualWidth * scale)) / 2;
+            c.TranslateY += (Application.Current.Host.Content.ActualHeight - (this.mainCanvas.ActualHeight * scale)) / 2;
 
             this.mainCanvas.RenderTransform = c;
             

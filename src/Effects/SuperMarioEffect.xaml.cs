@@ -95,7 +95,7 @@ namespace OilSpill.Effects
                this._key = Key.Right;
                this._iskeydown = true;
            }
-            else if (e.GetPosition(this).X <= 100)
+            else if (position.X <= 100)
            {
                this._key = Key.Left;
                this._iskeydown = true;
