@@ -94,12 +94,11 @@ namespace OilSpill.Effects
             this.GearGame.RenderTransform = transform;
             
             
-            var d = new DarkenEffect();
+            this._darken = new DarkenEffect();
             // Center is normalized, so .5,.5 centres the vignette.
-            d.CornerAlpha = .5;
-            d.Center = new Point(.5, .5);
-            this.LayoutRoot.Effect = d;
-            this._darken = d;
+            this._darken.CornerAlpha = .5;
+            this._darken.Center = new Point(.5, .5);
+            this.LayoutRoot.Effect = this._darken;
 
             this.imgback.Height = height;
             this.imgback.Width = width;
